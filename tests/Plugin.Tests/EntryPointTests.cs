@@ -26,10 +26,10 @@ namespace Plugin.Tests
 
         public string DepartmentCode => "DEP-7";
 
-        [Fact]
-        public void StartAndStopReachHostLog()
+        [Fact(Timeout = 10000)]
+        public async Task StartAndStopReachHostLog()
         {
-            Assert.True(Task.Run(() => new EntryPoint().Dispose()).Wait(10000));
+            await Task.Run(() => new EntryPoint().Dispose());
 
             Assert.Equal(new[] { "INFO iiko-sailplay 2.14.0.9480 (dev) started", "INFO SailPlay plugin stops", "INFO Plugin stopped." }, lines);
         }
