@@ -13,8 +13,6 @@ using Resto.Front.Api.Attributes;
 using Serilog;
 using Serilog.Events;
 
-using Plugin;
-
 using Serilog.Sinks.Http;
 using Serilog.Debugging;
 using Sentry.Serilog;
